@@ -1,9 +1,9 @@
 using System;
 using System.IO;
 using System.Runtime.Serialization;
-using Albenor.Common.Packer.Zip;
-using Albenor.Common.Packer.Zip.Compression;
-using Albenor.Common.Packer.Zip.Compression.Streams;
+using ICSharpCode.SharpZipLib.Zip;
+using ICSharpCode.SharpZipLib.Zip.Compression;
+using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
 
 namespace Albenor.Common.Packer
 {

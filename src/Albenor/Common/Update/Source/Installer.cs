@@ -43,9 +43,6 @@ namespace Albenor.Common.Update.Source
                 // Ggf. gewähltes Logo an entsprechende Stelle kopieren.
                 CopyLogo();
 
-                // Setup-Tool in ./Update kopieren
-                CopySetupTool();
-
                 string[] args = {
                                     "-application", uri.LocalPath,
                                     "-mode", "Client",
@@ -63,6 +60,9 @@ namespace Albenor.Common.Update.Source
                 {
                     Environment.CurrentDirectory = currentDir; // UpdateForm verändert CurrentDirectory!
                 }
+
+                // Setup-Tool in ./Update kopieren (erst jetzt, da Updater.GetUpdateExePath die Befehlszeile braucht)
+                CopySetupTool();
 
                 CreateShortcut();
                 RechteSetzen();

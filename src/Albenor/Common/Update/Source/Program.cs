@@ -127,6 +127,9 @@ namespace Albenor.Common.Update.Source
                 throw new ApplicationException("Im Application-Parameter muss der vollständige Pfad stehen.");
 	        }
 
+            // Mode-Parameter prüfen, bevor das Update-Fenster aufgeht
+            Trace.WriteLine(string.Format("Mode: {0}", CommandLine.Instance.UpdateModus));
+
             // Damit der update das gleiche Arbeitsverzeichnis hat
             Environment.CurrentDirectory = appDir;
 

@@ -1,0 +1,9 @@
+namespace IWshRuntimeLibrary
+{
+	/// <summary>
+	/// Schnittstelle der Klasse DrivesClass.
+	/// </summary>
+	public interface Drives : IDriveCollection
+	{
+	}
+}

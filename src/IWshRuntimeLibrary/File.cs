@@ -1,0 +1,9 @@
+namespace IWshRuntimeLibrary
+{
+	/// <summary>
+	/// Schnittstelle der Klasse FileClass.
+	/// </summary>
+	public interface File : IFile
+	{
+	}
+}

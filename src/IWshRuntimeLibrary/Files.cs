@@ -1,0 +1,9 @@
+namespace IWshRuntimeLibrary
+{
+	/// <summary>
+	/// Schnittstelle der Klasse FilesClass.
+	/// </summary>
+	public interface Files : IFileCollection
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace IWshRuntimeLibrary
+{
+	/// <summary>
+	/// Schnittstelle der Klasse FolderClass.
+	/// </summary>
+	public interface Folder : IFolder
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace IWshRuntimeLibrary
+{
+	/// <summary>
+	/// Schnittstelle der Klasse FoldersClass.
+	/// </summary>
+	public interface Folders : IFolderCollection
+	{
+	}
+}

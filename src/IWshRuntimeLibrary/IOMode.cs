@@ -1,0 +1,10 @@
+namespace IWshRuntimeLibrary
+{
+	/// <summary>
+	/// Art, in der FileClass eine Textdatei öffnet.
+	/// </summary>
+	public enum IOMode
+	{
+		ForReading,
+	}
+}

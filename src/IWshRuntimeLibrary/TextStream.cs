@@ -1,0 +1,9 @@
+namespace IWshRuntimeLibrary
+{
+	/// <summary>
+	/// Textdatei, die FileClass und FolderClass öffnen oder anlegen.
+	/// </summary>
+	public interface TextStream
+	{
+	}
+}

@@ -1,0 +1,10 @@
+namespace IWshRuntimeLibrary
+{
+	/// <summary>
+	/// Format, in dem FileClass eine Textdatei öffnet.
+	/// </summary>
+	public enum Tristate
+	{
+		TristateFalse,
+	}
+}
