@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
@@ -57,6 +58,58 @@ namespace Albenor.Common.Update.Tests
                 Assert.Contains("TargetPath=" + dir["V6/Praxis/Albenor.V6.Client.Windows.exe"], File.ReadAllText(dir["Desktop/V6 Praxis.lnk"]));
             }
         }
+
+        [Fact]
+        public void RepairFromUpdateDirKeepsSetupToolAndRestoresClient()
+        {
+            using (var dir = new TempDir())
+            using (var http = new TestHttpServer())
+            {
+                http.Files["V6-Client-6.1.0.zip"] = TestFiles.Zip("Albenor.V6.Client.Windows.exe", TestFiles.MarkerProgram, "data.txt", "neu");
+                string channel = V6Services.Start("Version=6.1.0", "UpdateServer=" + http.Url);
+                dir.Write("V6/Praxis/data.txt", "kaputt");
+
+                // Das Setup-Tool im UpdateDir installiert als eigener Prozess erneut und bestätigt "Überschreiben?" mit Ja
+                byte[] setupTool = TestFiles.Compile(RepairProgram, "System.dll", "System.Windows.Forms.dll");
+                File.WriteAllBytes(dir.Write("V6/Praxis/UpdateDir/V6-Update.exe", ""), setupTool);
+                var psi = new ProcessStartInfo("mono", string.Format("\"{0}\" \"{1}\" \"{2}\" \"{3}\"", dir["V6/Praxis/UpdateDir/V6-Update.exe"], typeof(Installer).Assembly.Location, dir.Path, channel)) { UseShellExecute = false };
+                psi.EnvironmentVariables["XDG_DESKTOP_DIR"] = dir["Desktop"];
+                psi.EnvironmentVariables["PATH"] = StubsDir() + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH");
+                using (Process process = Process.Start(psi))
+                {
+                    Assert.True(process.WaitForExit(60000));
+                    Assert.Equal(0, process.ExitCode);
+                }
+
+                Assert.Equal(setupTool.Length, new FileInfo(dir["V6/Praxis/UpdateDir/V6-Update.exe"]).Length);
+                Assert.Equal("neu", File.ReadAllText(dir["V6/Praxis/data.txt"]));
+                Assert.True(File.Exists(dir["Desktop/V6 Praxis.lnk"]));
+            }
+        }
+
+        /// <summary>
+        /// Setup-Tool für die Reparatur: ruft Installer.Install des Programms (args[0]) mit den Daten der Installation auf.
+        /// </summary>
+        private const string RepairProgram = @"
+using System; using System.IO; using System.Reflection; using System.Windows.Forms;
+class P
+{
+    static int Main(string[] args)
+    {
+        Assembly v6 = Assembly.LoadFrom(args[0]);
+        Type paramType = v6.GetType(""Albenor.Common.Update.Source.InstallParam"");
+        object param = Activator.CreateInstance(paramType, true);
+        string[] values = { ""Kunde"", ""4711"", ""Login"", ""Praxis"", ""TcpChannel"", args[2], ""V6Manager"", ""M1"", ""Verzeichnis"", Path.Combine(args[1], ""V6/Praxis"") };
+        for (int i = 0; i < values.Length; i += 2) paramType.GetProperty(values[i]).SetValue(param, values[i + 1], null);
+        var timer = new Timer { Interval = 100 };
+        timer.Tick += delegate { foreach (Form form in new System.Collections.ArrayList(Application.OpenForms)) if (form.Text == ""Warnung"") form.DialogResult = DialogResult.Yes; };
+        timer.Start();
+        Type installerType = v6.GetType(""Albenor.Common.Update.Source.Installer"");
+        object installer = Activator.CreateInstance(installerType, BindingFlags.Instance | BindingFlags.Public, null, new object[] { null, param }, null);
+        installerType.GetMethod(""Install"", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(installer, null);
+        return (bool)installerType.GetProperty(""Succeeded"").GetValue(installer, null) ? 0 : 1;
+    }
+}";
 
         [Fact]
         public void SetupStartedInUpdateDirShowsFieldsOfInstallation()

@@ -27,17 +27,25 @@ namespace Albenor.Common.Update.Tests
             {
                 if (markerProgram == null)
                 {
-                    string file = Path.Combine(Path.GetTempPath(), "v6test-marker-" + Guid.NewGuid().ToString("N") + ".exe");
-                    var parameters = new CompilerParameters { GenerateExecutable = true, OutputAssembly = file };
-                    CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters,
-                        "class P { static void Main() { System.IO.File.WriteAllText(System.Reflection.Assembly.GetEntryAssembly().Location + \".started\", \"\"); } }");
-                    Assert.Empty(results.Errors);
-                    markerProgram = File.ReadAllBytes(file);
-                    File.Delete(file);
+                    markerProgram = Compile("class P { static void Main() { System.IO.File.WriteAllText(System.Reflection.Assembly.GetEntryAssembly().Location + \".started\", \"\"); } }");
                 }
 
                 return markerProgram;
             }
+        }
+
+        /// <summary>
+        /// Übersetzt ein C#-Programm und liefert die exe.
+        /// </summary>
+        public static byte[] Compile(string source, params string[] references)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "v6test-program-" + Guid.NewGuid().ToString("N") + ".exe");
+            var parameters = new CompilerParameters(references) { GenerateExecutable = true, OutputAssembly = file };
+            CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, source);
+            Assert.Empty(results.Errors);
+            byte[] program = File.ReadAllBytes(file);
+            File.Delete(file);
+            return program;
         }
 
         /// <summary>

@@ -188,8 +188,11 @@ namespace Albenor.Common.Update.Source
                 // Pfad zum Upate-Verzeichnis anhängen
                 string destName = Path.Combine(Updater.GetUpdateExePath(), Path.GetFileName(exeName));
 
-                // Programm kopieren
-                File.Copy(exeName, destName, true);
+                // Programm kopieren, wenn es nicht schon selbst im Update-Verzeichnis läuft (Reparatur)
+                if (string.Compare(exeName, Path.GetFullPath(destName), true) != 0)
+                {
+                    File.Copy(exeName, destName, true);
+                }
             }
             catch (Exception ex)
             {
