@@ -71,8 +71,9 @@ namespace Albenor.Common.Update.Tests
 
                 // Das Setup-Tool im UpdateDir installiert als eigener Prozess erneut und bestätigt "Überschreiben?" mit Ja
                 byte[] setupTool = TestFiles.Compile(RepairProgram, "System.dll", "System.Windows.Forms.dll");
-                File.WriteAllBytes(dir.Write("V6/Praxis/UpdateDir/V6-Update.exe", ""), setupTool);
-                var psi = new ProcessStartInfo("mono", string.Format("\"{0}\" \"{1}\" \"{2}\" \"{3}\"", dir["V6/Praxis/UpdateDir/V6-Update.exe"], typeof(Installer).Assembly.Location, dir.Path, channel)) { UseShellExecute = false };
+                string setupToolFile = dir.Write("V6/Praxis/UpdateDir/V6-Update.exe", "");
+                File.WriteAllBytes(setupToolFile, setupTool);
+                var psi = new ProcessStartInfo("mono", string.Format("\"{0}\" \"{1}\" \"{2}\" \"{3}\"", setupToolFile, typeof(Installer).Assembly.Location, dir.Path, channel)) { UseShellExecute = false };
                 psi.EnvironmentVariables["XDG_DESKTOP_DIR"] = dir["Desktop"];
                 psi.EnvironmentVariables["PATH"] = StubsDir() + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH");
                 using (Process process = Process.Start(psi))
@@ -81,7 +82,7 @@ namespace Albenor.Common.Update.Tests
                     Assert.Equal(0, process.ExitCode);
                 }
 
-                Assert.Equal(setupTool.Length, new FileInfo(dir["V6/Praxis/UpdateDir/V6-Update.exe"]).Length);
+                Assert.Equal(setupTool.Length, new FileInfo(setupToolFile).Length);
                 Assert.Equal("neu", File.ReadAllText(dir["V6/Praxis/data.txt"]));
                 Assert.True(File.Exists(dir["Desktop/V6 Praxis.lnk"]));
             }
