@@ -206,10 +206,14 @@ namespace Albenor.Common.Packer
             try
             {
                 bytes = new byte[BUFFER_SIZE];
-                // The loop expects a complete deflate stream in the input.
+                // Incomplete or damaged input leaves the inflater waiting for input or a dictionary that never comes.
                 while (!decompressor.IsFinished)
                 {
                     var len = decompressor.Inflate(bytes, 0, bytes.Length);
+                    if (len == 0 && (decompressor.IsNeedingInput || decompressor.IsNeedingDictionary))
+                    {
+                        throw new ZipException("Die gepackten Daten sind unvollständig oder beschädigt.");
+                    }
                     bytesDecompressed.Write(bytes, 0, len);
                 }
             }

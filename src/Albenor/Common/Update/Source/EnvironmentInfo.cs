@@ -38,7 +38,7 @@ namespace Albenor.Common.Update.Source
             ref Guid rfid,
             uint dwFlags,
             IntPtr hToken,
-            out StringBuilder path);
+            out IntPtr path);
 
         [DllImport("shfolder.dll", CharSet = CharSet.Auto)]
         private static extern int SHGetFolderPath(
@@ -84,12 +84,20 @@ namespace Albenor.Common.Update.Source
         }
         private static string GetSharedDesktop()
         {
-            var result = new StringBuilder(MAX_PATH);
+            IntPtr result;
             var guidSharedDesktop = new Guid(0xC4AA340D, 0xF20F, 0x4863, 0xAF, 0xEF, 0xF8, 0x7E, 0xF2, 0xE6, 0xBA, 0x25);
 
-            SHGetKnownFolderPath(ref guidSharedDesktop, 0, IntPtr.Zero, out result);
-
-            return result.ToString();
+            // Die Funktion legt den Text selbst an; er muss auch bei einem Fehler freigegeben werden.
+            uint hresult = SHGetKnownFolderPath(ref guidSharedDesktop, 0, IntPtr.Zero, out result);
+            try
+            {
+                Marshal.ThrowExceptionForHR((int)hresult);
+                return Marshal.PtrToStringUni(result);
+            }
+            finally
+            {
+                Marshal.FreeCoTaskMem(result);
+            }
         }
        
         /// <summary>

@@ -106,7 +106,18 @@ namespace Albenor.Common.Update.Source
                             };
                             string startTime = GetAttr(loginNode, "startTime");
                             if (! string.IsNullOrEmpty(startTime))
-                                info.StartTime = XmlConvert.ToDateTime(startTime, XmlDateTimeSerializationMode.Utc);
+                            {
+                                // Ein Eintrag mit ungültiger Startzeit wird übergangen, die übrigen zählen weiter.
+                                try
+                                {
+                                    info.StartTime = XmlConvert.ToDateTime(startTime, XmlDateTimeSerializationMode.Utc);
+                                }
+                                catch (FormatException exc)
+                                {
+                                    Trace.WriteLine(exc.Message);
+                                    continue;
+                                }
+                            }
                             // wichtig: die gemachste Einträge NICHT blind hinzufügen ...
                             int index = retVal.FindLoginIndex(info.Login);
                             if (index < 0)

@@ -31,7 +31,7 @@ namespace Albenor.Common.Update.Source
                 string n = name;
                 for (int i = 0; i < n.Length; i++)
                 {
-                    if (n[i] > 0x100)
+                    if (n[i] > 0xFF)
                     {
                         return true;
                     }

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using System.Threading.Tasks;
 
 namespace Albenor.Common.Update.Source
 {
@@ -63,8 +64,10 @@ namespace Albenor.Common.Update.Source
             using (StreamReader soReader = process.StandardOutput)
             using (StreamReader seReader = process.StandardError)
             {
+                // Die Fehlerausgabe nebenher lesen, sonst blockiert das Programm bei voller Pipe.
+                Task<string> errorsTask = seReader.ReadToEndAsync();
                 Trace.WriteLine(soReader.ReadToEnd());
-                string errors = seReader.ReadToEnd();
+                string errors = errorsTask.Result;
                 if (!string.IsNullOrEmpty(errors))
                 {
                     Trace.WriteLine("Error:");

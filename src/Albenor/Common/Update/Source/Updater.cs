@@ -113,8 +113,10 @@ namespace Albenor.Common.Update.Source
                     {
                         // Backup zurückspielen
                         bw.ReportProgress(1, "Update gescheitert. Die Sicherung wird zurückgespielt.");
-                        var backupManager = new BackupManager();
-                        backupManager.Restore(bw);
+                        using (var backupManager = new BackupManager())
+                        {
+                            backupManager.Restore(bw);
+                        }
                     }
 
                     throw;

@@ -112,7 +112,7 @@ namespace Albenor.Common.Update.Source
 						if (item.IndexOf(@"/v4.0/", StringComparison.CurrentCultureIgnoreCase) >= 0)
 						{
 							// Compatibility reasons
-							var clonedItem = item.Replace(@"/v4.0", "");
+							var clonedItem = System.Text.RegularExpressions.Regex.Replace(item, @"/v4\.0", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 							expandedList.Add(clonedItem);
 						}
 						else
