@@ -75,7 +75,7 @@ namespace Albenor.Common.Packer
 
                         using (FileStream streamWriter = File.Create(filePath))
                         {
-                            var data = new byte[4096];
+                            var data = new byte[BUFFER_SIZE];
                             int size;
                             // Reads return only the current entry's data and return 0 at its end.
                             while ((size = zipInputStream.Read(data, 0, data.Length)) > 0)
@@ -109,12 +109,12 @@ namespace Albenor.Common.Packer
             Stream outStream = new MemoryStream();
             var outZStream = new DeflaterOutputStream(outStream, new Deflater(Deflater.BEST_COMPRESSION));
 
-            var bufferOut = new byte[4096];
-            int read = inStream.Read(bufferOut, 0, 4096);
+            var bufferOut = new byte[BUFFER_SIZE];
+            int read = inStream.Read(bufferOut, 0, BUFFER_SIZE);
             while (read > 0)
             {
                 outZStream.Write(bufferOut, 0, read);
-                read = inStream.Read(bufferOut, 0, 4096);
+                read = inStream.Read(bufferOut, 0, BUFFER_SIZE);
             }
 
             // Finish writes the last deflate block; without it the output is truncated. The
@@ -141,12 +141,12 @@ namespace Albenor.Common.Packer
             // The input is read from its current position to the end of the compressed data.
             Stream inZStream = new InflaterInputStream(inStream);
 
-            var bufferOut = new byte[4096];
-            int read = inZStream.Read(bufferOut, 0, 4096);
+            var bufferOut = new byte[BUFFER_SIZE];
+            int read = inZStream.Read(bufferOut, 0, BUFFER_SIZE);
             while (read > 0)
             {
                 outStream.Write(bufferOut, 0, read);
-                read = inZStream.Read(bufferOut, 0, 4096);
+                read = inZStream.Read(bufferOut, 0, BUFFER_SIZE);
             }
 
             outStream.Seek(0, SeekOrigin.Begin);
