@@ -176,16 +176,16 @@ namespace Albenor.Common.Update.Source
 							break;
 					}
 
-					SizeF S1 = pevent.Graphics.MeasureString(accessKey, accessKeyFont, new SizeF(rect.Width, rect.Height), foreformat);
+					SizeF accessKeySize = pevent.Graphics.MeasureString(accessKey, accessKeyFont, new SizeF(rect.Width, rect.Height), foreformat);
 					pevent.Graphics.DrawString(accessKey, accessKeyFont, SystemBrushes.ControlDarkDark, rect, foreformat);
-					accessKeyOffset = (int)Math.Floor(S1.Height);
+					accessKeyOffset = (int)Math.Floor(accessKeySize.Height);
 				}
 
 				// Text zeichnen.
 				foreformat.Alignment = StringAlignment.Center;
 				foreformat.HotkeyPrefix = System.Drawing.Text.HotkeyPrefix.Show;
 				int charFitted, linesFilled;
-				SizeF S2 = pevent.Graphics.MeasureString(this.Text, this.Font, new SizeF(rect.Width, rect.Height), foreformat, out charFitted, out linesFilled);
+				SizeF textSize = pevent.Graphics.MeasureString(this.Text, this.Font, new SizeF(rect.Width, rect.Height), foreformat, out charFitted, out linesFilled);
 				switch (linesFilled)
 				{
 					case 0:
@@ -197,7 +197,7 @@ namespace Albenor.Common.Update.Source
 						break;
 					default:
 						rect.Y += accessKeyOffset;
-						rect.Height = 2 * (int)Math.Ceiling(S2.Height / linesFilled);
+						rect.Height = 2 * (int)Math.Ceiling(textSize.Height / linesFilled);
 						break;
 				}
 

@@ -12,27 +12,27 @@ namespace Albenor.Common.Update.Source
     {
         public static void Verify(string targetDir)
         {
-            string checksummPath = Path.Combine(targetDir, "Prüfsumme.xml");
-            if (File.Exists(checksummPath))
+            string checksumPath = Path.Combine(targetDir, "Prüfsumme.xml");
+            if (File.Exists(checksumPath))
             {
                 Trace.WriteLine("Die Hashwerte werden geprüft ...");
                 XmlDocument doc = new XmlDocument();
-                doc.Load(checksummPath);
+                doc.Load(checksumPath);
                 foreach (XmlNode fileNode in doc.SelectNodes("/Update/Datei"))
                 {
                     string fileName = XmlHelper.GetAttributeValue(fileNode, "Name");
                     if (!SkipFile(fileName))
                     {
-                        string newHash = XmlHelper.GetAttributeValue(fileNode, "Hash");
-                        if (!string.IsNullOrEmpty(newHash))
+                        string expectedHash = XmlHelper.GetAttributeValue(fileNode, "Hash");
+                        if (!string.IsNullOrEmpty(expectedHash))
                         {
                             string filePath = Path.Combine(targetDir, fileName);
                             try
                             {
                                 if (!File.Exists(filePath))
                                     throw new ApplicationException(string.Format("{0} ist nicht vorhanden", fileName));
-                                string oldHash = GetMD5HashFromFile(filePath);
-                                if (string.Compare(newHash, oldHash, true) != 0)
+                                string actualHash = GetMD5HashFromFile(filePath);
+                                if (string.Compare(expectedHash, actualHash, true) != 0)
                                     throw new ApplicationException(string.Format("{0} hat eine ungültige Prüfsumme.", fileName));
                                 Trace.WriteLine(string.Format("OK: {0}", fileName));
                             }

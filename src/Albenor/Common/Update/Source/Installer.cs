@@ -208,7 +208,7 @@ namespace Albenor.Common.Update.Source
 
         private string GetShortcutName()
         {
-            string dentist = PathHelper.GetParentDirectoryNameFromDirectory(this.param.Verzeichnis);
+            string dentist = PathHelper.GetFolderName(this.param.Verzeichnis);
 
             return (Program.IsAdmin() ? EnvironmentInfo.GetAllUsersDesktopFolder() : Environment.GetFolderPath(Environment.SpecialFolder.Desktop)) +
                    @"\V6 " + dentist + ".lnk";

@@ -58,14 +58,14 @@ namespace Albenor.Common.Update.Source
             var serverList = GetUpdateServerList();
             if (IsNullOrEmpty(serverList))
                 throw new ApplicationException("Der Updateserver konnte nicht ermittelt werden.");
-            var managerKennerMap = GetManagerKennerMap(serverList, proxyInfo);
-            if (managerKennerMap.Count == 0)
+            var managerKennungen = GetManagerKennungen(serverList, proxyInfo);
+            if (managerKennungen.Count == 0)
                 throw new ApplicationException("In der V6-Manager.xml fehlen die Kennungen.");
             // Jede Kennung muss nacheinander durchprobiert werden ...
             Dictionary<string, string> manager_urlmap = new Dictionary<string, string>();
             List<string> defaultKundenXmlLocations = new List<string>();
             string suffix = kunde + ".xml";
-            foreach (string id in managerKennerMap)
+            foreach (string id in managerKennungen)
             {
                 string url = id + suffix;
                 defaultKundenXmlLocations.Add(url);
@@ -149,15 +149,15 @@ namespace Albenor.Common.Update.Source
             }
             retVal.Logins.Sort(delegate(KundenXmlLoginInfo x, KundenXmlLoginInfo y)
             {
-                int retVal2 = string.Compare(x.Manager, y.Manager);
-                if (retVal2 == 0)
-                    retVal2 = string.Compare(x.Login, y.Login);
-                return retVal2;
+                int result = string.Compare(x.Manager, y.Manager);
+                if (result == 0)
+                    result = string.Compare(x.Login, y.Login);
+                return result;
             });
             return retVal;
         }
 
-        private static HashSet<string> GetManagerKennerMap(List<string> serverList, ProxyInfo proxyInfo)
+        private static HashSet<string> GetManagerKennungen(List<string> serverList, ProxyInfo proxyInfo)
         {
             // Welche zugelassenen Kennungen werden unterstützt?
             HashSet<string> hashSet = new HashSet<string>();

@@ -11,7 +11,7 @@ namespace Albenor.Common.Update.Source
             return Path.IsPathRooted(fileName) ? fileName : Path.Combine(CommandLine.Instance.ApplicationDir, fileName);
         }
 
-        public static string GetParentDirectoryNameFromDirectory(string directoryName)
+        public static string GetFolderName(string directoryName)
         {
             string name = Path.GetFileName(directoryName);
             if (string.IsNullOrEmpty(name)) // Wenn ein Directory mit \ endet ist GetFileName leer, dann muss man GetDirectoryName und dann GetFileName nutzen um den Namen zu erhalten.

@@ -47,7 +47,7 @@ namespace Albenor.Common.Update.Source
         /// </summary>
         public static int StartAndWait(string fileName, string arguments)
         {
-            Encoding ansi = Encoding.GetEncoding(850); // OEM-Codepage der Konsolenausgabe.
+            Encoding oem = Encoding.GetEncoding(850); // OEM-Codepage der Konsolenausgabe.
             var pi = new ProcessStartInfo
             {
                 FileName = fileName,
@@ -56,8 +56,8 @@ namespace Albenor.Common.Update.Source
                 ErrorDialog = false,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
-                StandardOutputEncoding = ansi,
-                StandardErrorEncoding = ansi,
+                StandardOutputEncoding = oem,
+                StandardErrorEncoding = oem,
                 CreateNoWindow = true
             };
             using (Process process = Process.Start(pi))

@@ -275,7 +275,7 @@ namespace Albenor.Common.Update.Source
                     }
 
                     // Etwa 10 % der Totallänge extra reservieren für das Backup der Datenbank
-                    long pointer = 110 * (totalLength / 100 / 100);
+                    long bytesPerPercent = 110 * (totalLength / 100 / 100);
 
                     bool dispose = false;
                     if (outStream == null)
@@ -295,13 +295,13 @@ namespace Albenor.Common.Update.Source
                             outStream.Write(buffer, 0, read);
 
                             int percent;
-                            if (pointer == 0)
+                            if (bytesPerPercent == 0)
                             {
                                 percent = -1;
                             }
                             else
                             {
-                                percent = (int)(currentLength / pointer);
+                                percent = (int)(currentLength / bytesPerPercent);
                             }
 
                             bw.ReportProgress(percent, string.Format("({0} KB) {1}", currentLength / 1024, uriString));

@@ -108,10 +108,10 @@ namespace Albenor.Common.Update.Source
 			// Aus Parameter
 			if (!String.IsNullOrEmpty (appPath))
 			{
-				string configFile1 = SearchConfigFile (appPath);
-				if (!String.IsNullOrEmpty (configFile1))
+				string appPathConfigFile = SearchConfigFile (appPath);
+				if (!String.IsNullOrEmpty (appPathConfigFile))
 				{
-					return MakeAppFile (configFile1);
+					return MakeAppFile (appPathConfigFile);
 				}
 				// An explicit appPath without a config returns null and does not fall back to the
 				// other sources.
@@ -129,18 +129,18 @@ namespace Albenor.Common.Update.Source
 
 			// Aus aktuellem Verzeichnis
 			string appCurDir = Environment.CurrentDirectory;
-			string configFile2 = SearchConfigFile (appCurDir);
-			if (!String.IsNullOrEmpty (configFile2))
+			string curDirConfigFile = SearchConfigFile (appCurDir);
+			if (!String.IsNullOrEmpty (curDirConfigFile))
 			{
-				return MakeAppFile (configFile2);
+				return MakeAppFile (curDirConfigFile);
 			}
 
 			// Aus übergeordnetem Verzeichnis
-			string updCurDir = Path.GetDirectoryName (appCurDir);
-			string cfgFile = SearchConfigFile (updCurDir);
-			if (!String.IsNullOrEmpty (cfgFile))
+			string parentDir = Path.GetDirectoryName (appCurDir);
+			string parentDirConfigFile = SearchConfigFile (parentDir);
+			if (!String.IsNullOrEmpty (parentDirConfigFile))
 			{
-				return MakeAppFile (cfgFile);
+				return MakeAppFile (parentDirConfigFile);
 			}
 			return null;
 		}
